@@ -14,10 +14,10 @@ Listing_Standard.Clicks.AddRange(args);
 mod.DoSettingsWindowContents(new Rect(0f, 0f, 900f, 700f));
 mod.WriteSettings();
 
-for (int i = 0; i < 5; i++)
+for (int i = 0; i < 5; i++) // Skin0 lightest, Skin4 darkest
 {
     var tone = 1f - i / 5f;
-    PawnSkinColors.SkinColorGenesInOrder.Add(new GeneDef { defName = $"Skin{i} (0 lightest)", skinColorBase = new Color(tone, tone * 0.85f, tone * 0.7f), minMelanin = i / 5f });
+    PawnSkinColors.SkinColorGenesInOrder.Add(new GeneDef { defName = $"Skin{i}", skinColorBase = new Color(tone, tone * 0.85f, tone * 0.7f), minMelanin = i / 5f });
 }
 var faction = new Faction { def = new FactionDef { melaninRange = new FloatRange(0.2f, 0.6f) } };
 var hairs = new[] { ("Long", Gender.Female, "ludeon.rimworld"), ("Short", Gender.Male, "ludeon.rimworld"), ("Braided", Gender.None, "ludeon.rimworld.royalty"),
