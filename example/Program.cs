@@ -22,7 +22,7 @@ for (int i = 0; i < 5; i++) // Skin0 lightest, Skin4 darkest
 var faction = new Faction { def = new FactionDef { melaninRange = new FloatRange(0.2f, 0.6f) } };
 var hairs = new[] { ("Long", Gender.Female, "ludeon.rimworld"), ("Short", Gender.Male, "ludeon.rimworld"), ("Braided", Gender.None, "ludeon.rimworld.royalty"),
         ("Tangled", Gender.None, "ludeon.rimworld.anomaly"), ("Spiked", Gender.None, "someone.morehair") }
-    .Select(hair => new HairDef { defName = $"{hair.Item1} ({hair.Item3})", styleGender = hair.Item2, modContentPack = new ModContentPack("Mods/" + hair.Item3, hair.Item3) });
+    .Select(hair => new HairDef { defName = $"{hair.Item1} ({hair.Item3})", styleGender = hair.Item2, modContentPack = new ModContentPack("Mods/" + hair.Item3, hair.Item3) }).ToList();
 
 for (int i = 0; i < 8; i++)
 {
