@@ -28,11 +28,11 @@ namespace PawnStyleControl
                 {
                     // Pull strength from the slider's distance to 50: 75 gives 0.5, 0 or 100 gives
                     // 1, and 50 keeps the faction melanin.
-                    float num1 = Mathf.Abs((PawnStyleControlSettings.SkinColorCtrl - 50) / 50f);
-                    float num2 = pawn.Faction.def.melaninRange.RandomInRange;
+                    float strength = Mathf.Abs((PawnStyleControlSettings.SkinColorCtrl - 50) / 50f);
+                    float melanin = pawn.Faction.def.melaninRange.RandomInRange;
                     // Target is 1 above 50 and 0 otherwise; melanin 0.4 at slider 75 lerps to 0.7.
-                    float num3 = PawnStyleControlSettings.SkinColorCtrl > 50 ? 1 : 0;
-                    __result = PawnSkinColors.GetSkinColorGene(Mathf.Lerp(num2, num3, num1));
+                    float target = PawnStyleControlSettings.SkinColorCtrl > 50 ? 1 : 0;
+                    __result = PawnSkinColors.GetSkinColorGene(Mathf.Lerp(melanin, target, strength));
                     return false;
                 }
                 // Built lazily and rebuilt whenever empty, since world unload clears it.
