@@ -27,45 +27,45 @@ namespace PawnStyleControl
         internal void DoSettingsWindowContents(Rect outerRect)
         {
             Text.Font = GameFont.Small;
-            Listing_Standard Listing_Standard = new Listing_Standard();
-            Listing_Standard.Begin(outerRect);
+            Listing_Standard listing = new Listing_Standard();
+            listing.Begin(outerRect);
 
             // 添加 Reset 按钮
-            if (Listing_Standard.ButtonText("PawnStyleControlModReset".Translate()))
+            if (listing.ButtonText("PawnStyleControlModReset".Translate()))
             {
                 SoundDefOf.Tick_High.PlayOneShotOnCamera();
 
                 Reset();
             }
             
-            Listing_Standard.GapLine();
+            listing.GapLine();
             // Slider value is truncated to an int in 0..100; the label shows it divided by 100,
             // e.g. 75 as "0.75", with 50 neutral.
-            SkinColorCtrl = (int)Listing_Standard.SliderLabeled("SkinColorCtrl".TranslateSimple() + $"{SkinColorCtrl / 100f:F2}", (float)SkinColorCtrl, 0, 100f, 0.5f, "SkinColorCtrlTips".TranslateSimple());
-            Listing_Standard.GapLine();
+            SkinColorCtrl = (int)listing.SliderLabeled("SkinColorCtrl".TranslateSimple() + $"{SkinColorCtrl / 100f:F2}", (float)SkinColorCtrl, 0, 100f, 0.5f, "SkinColorCtrlTips".TranslateSimple());
+            listing.GapLine();
 
-            Listing_Standard.CheckboxLabeled("NoBodyType_Fat".Translate(), ref NoBodyType_Fat, null);
-            Listing_Standard.CheckboxLabeled("NoBodyType_Hulk".Translate(), ref NoBodyType_Hulk, null);
-            Listing_Standard.CheckboxLabeled("NoBodyType_Male".Translate(), ref NoBodyType_Male, null);
-            Listing_Standard.CheckboxLabeled("NoBodyType_Female".Translate(), ref NoBodyType_Female, null);
+            listing.CheckboxLabeled("NoBodyType_Fat".Translate(), ref NoBodyType_Fat, null);
+            listing.CheckboxLabeled("NoBodyType_Hulk".Translate(), ref NoBodyType_Hulk, null);
+            listing.CheckboxLabeled("NoBodyType_Male".Translate(), ref NoBodyType_Male, null);
+            listing.CheckboxLabeled("NoBodyType_Female".Translate(), ref NoBodyType_Female, null);
 
-            Listing_Standard.GapLine();
+            listing.GapLine();
 
-            Listing_Standard.CheckboxLabeled("NoVanillaHair".Translate(), ref NoVanillaHair, null);
-            Listing_Standard.CheckboxLabeled("NoRoyaltyHair".Translate(), ref NoRoyaltyHair, null);
-            Listing_Standard.CheckboxLabeled("NoAnomalyHair".Translate(), ref NoAnomalyHair, null);
+            listing.CheckboxLabeled("NoVanillaHair".Translate(), ref NoVanillaHair, null);
+            listing.CheckboxLabeled("NoRoyaltyHair".Translate(), ref NoRoyaltyHair, null);
+            listing.CheckboxLabeled("NoAnomalyHair".Translate(), ref NoAnomalyHair, null);
 
-            Listing_Standard.GapLine();
+            listing.GapLine();
 
             // Anchor and font are global GUI state, so both are restored before End to keep later
             // drawing unchanged.
             TextAnchor anchor = Text.Anchor;
             Text.Anchor = TextAnchor.MiddleCenter;
             Text.Font = GameFont.Medium;
-            Listing_Standard.Label(("NoRestart".TranslateSimple()).Colorize(new Color(0.6f, 0f, 0f)));
+            listing.Label(("NoRestart".TranslateSimple()).Colorize(new Color(0.6f, 0f, 0f)));
             Text.Anchor = anchor;
             Text.Font = GameFont.Small;
-            Listing_Standard.End();
+            listing.End();
         }
 
         public override void ExposeData()
