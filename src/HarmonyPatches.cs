@@ -113,9 +113,9 @@ namespace PawnStyleControl
         internal static class Patch_PawnStyleItemChooser_WantsToUseStyle
         {
             /// <summary>
-            /// Priority 0 runs this after other postfixes, so it sees their result.
+            /// Priority.Last runs this after other postfixes, so it sees their result.
             /// </summary>
-            [HarmonyPriority(0)]
+            [HarmonyPriority(Priority.Last)]
             public static void Postfix(StyleItemDef styleItemDef, ref bool __result)
             {
                 // Only narrows: a style already rejected is never allowed again.

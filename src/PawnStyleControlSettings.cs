@@ -41,7 +41,7 @@ namespace PawnStyleControl
             listing.GapLine();
             // Slider value is truncated to an int in 0..100; the label shows it divided by 100,
             // e.g. 75 as "0.75", with 50 neutral.
-            SkinColorCtrl = (int)listing.SliderLabeled("SkinColorCtrl".TranslateSimple() + $"{SkinColorCtrl / 100f:F2}", (float)SkinColorCtrl, 0, 100f, 0.5f, "SkinColorCtrlTips".TranslateSimple());
+            SkinColorCtrl = (int)listing.SliderLabeled("SkinColorCtrl".TranslateSimple() + $"{SkinColorCtrl / 100f:F2}", SkinColorCtrl, 0, 100f, 0.5f, "SkinColorCtrlTips".TranslateSimple());
             listing.GapLine();
 
             listing.CheckboxLabeled("NoBodyType_Fat".Translate(), ref NoBodyType_Fat, null);
@@ -62,7 +62,7 @@ namespace PawnStyleControl
             TextAnchor anchor = Text.Anchor;
             Text.Anchor = TextAnchor.MiddleCenter;
             Text.Font = GameFont.Medium;
-            listing.Label(("NoRestart".TranslateSimple()).Colorize(new Color(0.6f, 0f, 0f)));
+            listing.Label("NoRestart".TranslateSimple().Colorize(new Color(0.6f, 0f, 0f)));
             Text.Anchor = anchor;
             Text.Font = GameFont.Small;
             listing.End();
